@@ -689,7 +689,6 @@ namespace SSDTS
                             AutoSize = true,
                             Text = "Load image fail"
                         };
-                        this.Top += ((int) label3.Font.Size) + 5;
                         this.pnlFile.Controls.Add(label3);
                     }
                 }
@@ -922,6 +921,37 @@ namespace SSDTS
                     excel.Open();
                     excel.DataTableExport("文本", "A1", false, this.dtContentTextList);
                     excel.Close();
+                    MessageBox.Show("OK");
+                }
+            }
+        }
+
+        private void msImportText_Click(object sender, EventArgs e)
+        {
+            if ((Main.FileBytes == null) || (Main.FileBytes.Length == 0))
+            {
+                MessageBox.Show("先读取文件");
+            }
+            else
+            {
+                // The sheet that msExportText_Click writes: Index, Address, Length, Text. A row
+                // whose Text differs from the text now at its Address replaces that text.
+                DataTable table = Dialog.SelectTable();
+                if (table != null)
+                {
+                    foreach (DataRow row in table.Rows)
+                    {
+                        int address;
+                        if (int.TryParse(string.Format("{0}", row["Address"]), out address))
+                        {
+                            string str = string.Format("{0}", row["Text"]);
+                            if (str != DTSReader.GetString(address + 4, BitConverter.ToInt32(Main.FileBytes, address) / 2))
+                            {
+                                DTSWriter.ReplaceTextList.RemoveAll(text => text.Address == address);
+                                DTSWriter.ReplaceTextList.Add(new ReplaceTextInfo { Address = address, Text = str });
+                            }
+                        }
+                    }
                     MessageBox.Show("OK");
                 }
             }
