@@ -76,7 +76,8 @@ namespace SSDTS.Tests
                     path = Path.Combine(path, Path.GetFileName(((FileDialog)dialog).FileName));
                 }
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Hidden).GetValue(dialog)).Text = path;
-                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Hidden).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                // Later, not in this tick: the dialog may open a message box of its own.
+                form.BeginInvoke((MethodInvoker)(() => typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Hidden).Invoke(dialog, new object[] { null, EventArgs.Empty })));
             }
             else
             {
