@@ -935,7 +935,8 @@ namespace SSDTS
             else
             {
                 // The sheet that msExportText_Click writes: Index, Address, Length, Text. A row
-                // whose Text differs from the text now at its Address replaces that text.
+                // whose Text differs from the text now at its Address replaces that text; an
+                // earlier import's replacement at that Address is dropped.
                 DataTable table = Dialog.SelectTable();
                 if (table != null)
                 {
@@ -945,9 +946,9 @@ namespace SSDTS
                         if (int.TryParse(string.Format("{0}", row["Address"]), out address))
                         {
                             string str = string.Format("{0}", row["Text"]);
+                            DTSWriter.ReplaceTextList.RemoveAll(text => text.Address == address);
                             if (str != DTSReader.GetString(address + 4, BitConverter.ToInt32(Main.FileBytes, address) / 2))
                             {
-                                DTSWriter.ReplaceTextList.RemoveAll(text => text.Address == address);
                                 DTSWriter.ReplaceTextList.Add(new ReplaceTextInfo { Address = address, Text = str });
                             }
                         }

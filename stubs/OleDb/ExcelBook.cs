@@ -184,8 +184,15 @@ namespace System.Data.OleDb
                     table.Columns.Add("INDEX_NAME");
                     return table;
                 }
-                table.Columns.Add(schema == OleDbSchemaGuid.Tables ? "TABLE_TYPE" : "COLUMN_NAME");
-                table.Columns.Add("ORDINAL_POSITION", typeof(long));
+                if (schema == OleDbSchemaGuid.Tables)
+                {
+                    table.Columns.Add("TABLE_TYPE");
+                }
+                else
+                {
+                    table.Columns.Add("COLUMN_NAME");
+                    table.Columns.Add("ORDINAL_POSITION", typeof(long));
+                }
                 for (int i = 0; i < workbook.NumberOfSheets; i++)
                 {
                     ISheet sheet = workbook.GetSheetAt(i);
