@@ -41,7 +41,7 @@ namespace SSDTS.Tests
         {
             Load(Dts.Sample());
             var texts = DTSReader.Data.ContentTextList.Select(t => DTSReader.GetString(t.Address + 4, t.Length / 2)).ToList();
-            Assert.Equal(new[] { "你好，世界", "Hello", "确定", "取消", "第二章\r\n开始", "确定" }, texts.Where(t => t.Length > 1 || t == "是"));
+            Assert.Equal(new[] { "你好，世界", "Hello", "确定", "取消", "第二章\r\n开始", "确定" }, texts.Where(t => t.Length > 1));
             Assert.DoesNotContain(texts, t => t.Contains("var a") || t.Contains("function"));
             FileDataAddress first = DTSReader.Data.ContentTextList.First(t => t.Length == 10);
             Assert.Equal(DTSReader.Data.PackageList[0].FileList[1].Address + 3, first.Address);

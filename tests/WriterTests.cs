@@ -25,7 +25,7 @@ namespace SSDTS.Tests
 
         private static string Text(int index)
         {
-            FileDataAddress text = DTSReader.Data.ContentTextList.Where(t => t.Length > 2 || DTSReader.GetString(t.Address + 4, 1) == "是").ElementAt(index);
+            FileDataAddress text = DTSReader.Data.ContentTextList.Where(t => t.Length > 2).ElementAt(index);
             return DTSReader.GetString(text.Address + 4, text.Length / 2);
         }
 

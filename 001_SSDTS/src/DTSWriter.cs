@@ -84,8 +84,8 @@ namespace SSDTS
 
             Int32 DataLength = (Int32)(Table.Length + Items.Length);
             Byte[] Buffer = new Byte[DataLength + (Encrypt ? 1024 * 1024 * 1 : 0)];
-            Table.ToArray().CopyTo(Buffer, 0);
-            Items.ToArray().CopyTo(Buffer, Table.Length);
+            Array.Copy(Table.GetBuffer(), 0, Buffer, 0, Table.Length);
+            Array.Copy(Items.GetBuffer(), 0, Buffer, Table.Length, Items.Length);
             for (Int32 i = 0; i < TableAddressList.Count; i++)
             {
                 BitConverter.GetBytes(TableAddressList[i]).CopyTo(Buffer, 4 + i * 4);

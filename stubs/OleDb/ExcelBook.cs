@@ -122,10 +122,11 @@ namespace System.Data.OleDb
                     Area area = GetArea(m.Groups["t"].Value);
                     var assignments = Assignment.Matches(m.Groups["s"].Value).Cast<Match>()
                         .Select(a => new { Column = GetColumn(area, a.Groups["c"].Value, hdr), Value = GetValue(a.Groups["v"].Value, values) }).ToList();
+                    int where = m.Groups["w"].Success ? GetColumn(area, m.Groups["w"].Value, hdr) : -1;
                     int count = 0;
                     foreach (int r in GetRows(area, hdr))
                     {
-                        if (m.Groups["w"].Success && Convert.ToString(GetCell(area.Sheet, r, GetColumn(area, m.Groups["w"].Value, hdr))) != m.Groups["wv"].Value.Replace("''", "'"))
+                        if (where >= 0 && Convert.ToString(GetCell(area.Sheet, r, where)) != m.Groups["wv"].Value.Replace("''", "'"))
                         {
                             continue;
                         }
