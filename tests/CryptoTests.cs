@@ -12,7 +12,7 @@ namespace SSDTS.Tests
         {
             byte[] plain = Dts.Sample();
             Assert.True(Main.LoadFile(Dts.Write(Dts.Encrypt(plain))));
-            Assert.Equal(plain, Main.FileBytes.Take(plain.Length));
+            Assert.Equal(plain, Main.FileBytes);
         }
 
         [Fact]

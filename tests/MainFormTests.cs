@@ -140,7 +140,7 @@ namespace SSDTS.Tests
             File.WriteAllText(shortText, "an older file");
             var messages = Ui.Run(() => { Ui.Click(form, "导出解码后data.dts"); Ui.Click(form, "导出短文本"); }, folder, folder, DialogResult.Yes);
             Assert.Equal(new[] { "OK", "OK" }, new[] { messages.First(), messages.Last() });
-            Assert.Equal(Dts.Sample(), File.ReadAllBytes(decrypted).Take(Dts.Sample().Length));
+            Assert.Equal(Dts.Sample(), File.ReadAllBytes(decrypted));
             Assert.Equal("你好，世界,5,1;确定,2,2", string.Join(";", Excel.GetTableSheet(shortText, "短文本").Rows.Cast<DataRow>().Select(r => string.Join(",", r.ItemArray))));
         }
 

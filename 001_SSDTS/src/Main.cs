@@ -32,6 +32,9 @@ namespace SSDTS
         /// </summary>
         public unsafe static bool DecryptDts()
         {
+            IntPtr hMyProv = new IntPtr(0);
+            IntPtr hMyHash = new IntPtr(0);
+            IntPtr hMyKey = new IntPtr(0);
             try
             {
             for(Int32 i=0;i<HeadKey.Length;i++)
@@ -40,10 +43,6 @@ namespace SSDTS
             }
             bool ret;
             
-            IntPtr hMyProv = new IntPtr(0);
-            IntPtr hMyHash = new IntPtr(0);
-            IntPtr hMyKey = new IntPtr(0);
-
             //固定密钥，Unicode编码
             Byte[] MyKey = new Byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
             
@@ -91,19 +90,24 @@ namespace SSDTS
                     MessageBox.Show("DecryptDts CryptDecrypt False");
                     return false;
                 }
+                //解密后的长度不含填充
+                Array.Resize(ref FileBytes, (Int32)MyCount);
                 ret = ApiInvoker.CryptDestroyHash(hMyHash);
+                hMyHash = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("DecryptDts CryptDestroyHash False");
                     return false;
                 }
                 ret = ApiInvoker.CryptDestroyKey(hMyKey);
+                hMyKey = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("DecryptDts CryptDestroyKey False");
                     return false;
                 }
                 ret = ApiInvoker.CryptReleaseContext((IntPtr)hMyProv, 0);
+                hMyProv = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("DecryptDts CryptReleaseContext False");
@@ -118,19 +122,25 @@ namespace SSDTS
                 MessageBox.Show("DecryptDts Error:" + ex.Message);
                 return false;
             }
+            finally
+            {
+                //提前返回或出错时也释放句柄
+                if (hMyHash != IntPtr.Zero) ApiInvoker.CryptDestroyHash(hMyHash);
+                if (hMyKey != IntPtr.Zero) ApiInvoker.CryptDestroyKey(hMyKey);
+                if (hMyProv != IntPtr.Zero) ApiInvoker.CryptReleaseContext(hMyProv, 0);
+            }
             
         }
 
         public unsafe static bool EncryptDts(ref Byte[] Buffer,out Int32 FileLength)
         {
             FileLength = 0;
+            IntPtr hMyProv = new IntPtr(0);
+            IntPtr hMyHash = new IntPtr(0);
+            IntPtr hMyKey = new IntPtr(0);
             try
             {
                 bool ret;
-
-                IntPtr hMyProv = new IntPtr(0);
-                IntPtr hMyHash = new IntPtr(0);
-                IntPtr hMyKey = new IntPtr(0);
 
                 //固定密钥，Unicode编码
                 Byte[] MyKey = new Byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
@@ -184,18 +194,21 @@ namespace SSDTS
                     return false;
                 }
                 ret = ApiInvoker.CryptDestroyHash(hMyHash);
+                hMyHash = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("EncryptDts CryptDestroyHash False");
                     return false;
                 }
                 ret = ApiInvoker.CryptDestroyKey(hMyKey);
+                hMyKey = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("EncryptDts CryptDestroyKey False");
                     return false;
                 }
                 ret = ApiInvoker.CryptReleaseContext((IntPtr)hMyProv, 0);
+                hMyProv = IntPtr.Zero;
                 if (ret == false)
                 {
                     MessageBox.Show("EncryptDts CryptReleaseContext False");
@@ -212,6 +225,13 @@ namespace SSDTS
             {
                 MessageBox.Show("EncryptDts Error:" + ex.Message);
                 return false;
+            }
+            finally
+            {
+                //提前返回或出错时也释放句柄
+                if (hMyHash != IntPtr.Zero) ApiInvoker.CryptDestroyHash(hMyHash);
+                if (hMyKey != IntPtr.Zero) ApiInvoker.CryptDestroyKey(hMyKey);
+                if (hMyProv != IntPtr.Zero) ApiInvoker.CryptReleaseContext(hMyProv, 0);
             }
 
         }

@@ -597,6 +597,17 @@ namespace SSDTS
                             break;
                         }
                     }
+                    // Clear does not dispose the removed labels and picture boxes, nor the boxes'
+                    // images, so they are disposed first.
+                    foreach (Control control in this.pnlFile.Controls.Cast<Control>().ToList())
+                    {
+                        Image image = (control is PictureBox) ? ((PictureBox) control).Image : null;
+                        control.Dispose();
+                        if (image != null)
+                        {
+                            image.Dispose();
+                        }
+                    }
                     this.pnlFile.Controls.Clear();
                     this.txtImageInfo.Text = "";
                     try
@@ -613,7 +624,9 @@ namespace SSDTS
                                 foreach (FileDataAddress current in info.DataAddressList)
                                 {
                                     byte[] bytes = DTSReader.GetByte(current.Address, current.Length);
-                                    using (MemoryStream stream = new MemoryStream(bytes))
+                                    // The stream is not disposed: the image reads from it for as long as it
+                                    // is shown.
+                                    MemoryStream stream = new MemoryStream(bytes);
                                     {
                                         // The ID is built before num4 is incremented, so it holds
                                         // the zero-based item position that Pic_MouseUp uses to
