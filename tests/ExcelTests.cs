@@ -89,10 +89,26 @@ namespace SSDTS.Tests
             var excel = new Excel(path);
             excel.Open();
             excel.UpdateCell("S", "B2", "改");
-            excel.DataTableExport("S", "A1", false, Table(1));
+            excel.Close();
+            // The same Excel opened again; a row with nothing in it is passed over.
+            excel.Open();
+            DataTable table = Table(1);
+            table.Rows.Add(DBNull.Value, "");
+            table.Rows.Add(2, "文本2");
+            excel.DataTableExport("S", "A1", false, table);
             excel.Close();
 
-            Assert.Equal("0,改;1,文本1;Index,Text;0,文本0", Rows(Excel.GetTableSheet(path, "S")));
+            Assert.Equal("0,改;1,文本1;Index,Text;0,文本0;2,文本2", Rows(Excel.GetTableSheet(path, "S")));
+        }
+
+        [Fact]
+        public void TabCSV_splits_lines_on_tabs_outside_quoted_fields()
+        {
+            string path = Path.Combine(Ui.TempFolder(), "table.txt");
+            File.WriteAllText(path, "Name\tSize\tNote\n\"a\tb\"\t12\"\t5\" x 7\"\n\"say \"\"hi\"\"\"\t\t\n");
+            DataTable table = TabCSV.GetTable(path);
+            Assert.Equal(new[] { "Name", "Size", "Note" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal("a\tb,12\",5\" x 7\";say \"hi\",,", Rows(table));
         }
 
         [Fact]

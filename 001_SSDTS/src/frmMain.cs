@@ -875,8 +875,14 @@ namespace SSDTS
                     }
                     Excel excel = new Excel(filePath);
                     excel.Open();
-                    excel.DataTableExport("短文本", "A1", false, table);
-                    excel.Close();
+                    try
+                    {
+                        excel.DataTableExport("短文本", "A1", false, table);
+                    }
+                    finally
+                    {
+                        excel.Close();
+                    }
                     MessageBox.Show("OK");
                 }
             }
@@ -932,8 +938,14 @@ namespace SSDTS
                     }
                     Excel excel = new Excel(filePath);
                     excel.Open();
-                    excel.DataTableExport("文本", "A1", false, this.dtContentTextList);
-                    excel.Close();
+                    try
+                    {
+                        excel.DataTableExport("文本", "A1", false, this.dtContentTextList);
+                    }
+                    finally
+                    {
+                        excel.Close();
+                    }
                     MessageBox.Show("OK");
                 }
             }

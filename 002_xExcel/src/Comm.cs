@@ -158,10 +158,12 @@ namespace xExcel
         /// </summary>
         public static string SelectFile(string Title, string FileFilter)
         {
-            var dlg = new OpenFileDialog() { Title = Title, Filter = FileFilter, Multiselect = false };
-            if (DialogResult.OK == dlg.ShowDialog())
+            using (var dlg = new OpenFileDialog() { Title = Title, Filter = FileFilter, Multiselect = false })
             {
-                return dlg.FileName;
+                if (DialogResult.OK == dlg.ShowDialog())
+                {
+                    return dlg.FileName;
+                }
             }
             return String.Empty;
         }

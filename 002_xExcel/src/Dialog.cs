@@ -41,8 +41,10 @@ namespace xExcel
             f.Text = "请选择表";
             if (DialogResult.OK == f.ShowDialog())
             {
+                f.Dispose();
                 return f.CurrentDataTable;
             }
+            f.Dispose();
             return null;
         }
 

@@ -126,8 +126,8 @@ namespace xExcel
             // given to the constructor.
             string connstr = Comm.ExcelConnectString(_filepath, false, ref _exceltype);
 
-            // An existing connection is reused, so the connection string built above only takes
-            // effect when the connection is first created.
+            // An open connection is reused, so the connection string built above only takes effect
+            // when the connection is first created, or again after Close.
             if (_oledbconn == null)
             {
                 _oledbconn = new OleDbConnection(connstr);
@@ -152,6 +152,8 @@ namespace xExcel
             {
                 _oledbconn.Close();
                 _oledbconn.Dispose();
+                // A disposed connection has lost its connection string, so Open makes a new one.
+                _oledbconn = null;
                 _status = ExcelStatus.Closed;
             }
             catch
@@ -391,7 +393,7 @@ namespace xExcel
                     //处理数据
                     tableName = sheetname + "$" + area;
                     // Each row is a separate INSERT into the same range, and its columns come from
-                    // buildInsertSql.
+                    // buildInsertSql. A row of only null or empty values is not written.
                     foreach (DataRow r in dt.Rows)
                     {
                         if (!isFirstRowTitle)
@@ -401,7 +403,10 @@ namespace xExcel
 
                             cmd.Parameters.AddRange(buildInsertSql(r.ItemArray, tableName, out sql).ToArray());
                             cmd.CommandText = sql;
-                            cmd.ExecuteNonQuery();
+                            if (sql != null)
+                            {
+                                cmd.ExecuteNonQuery();
+                            }
                         }
                         else
                         {
@@ -444,8 +449,8 @@ namespace xExcel
             }
 
             // Columns are positional (F1, F2, ...), matching the item index plus one, whatever the
-            // sheet's header says.
-            sql = string.Format("INSERT INTO [{0}] ({1}) VALUES ({2}) ", table, columns.Substring(1), values.Substring(1));
+            // sheet's header says. A row with nothing to write gives no statement (null).
+            sql = columns.Length == 0 ? null : string.Format("INSERT INTO [{0}] ({1}) VALUES ({2}) ", table, columns.Substring(1), values.Substring(1));
             return parameters;
         }
 

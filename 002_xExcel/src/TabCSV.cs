@@ -9,8 +9,8 @@ namespace xExcel
     public class TabCSV
     {
         /// <summary>
-        /// Returns null when the file does not exist. The first line supplies the column names, so
-        /// an empty file fails on lines[0].
+        /// Returns null when the file does not exist. The first line supplies the column names;
+        /// an empty file gives an empty table.
         /// </summary>
         public static DataTable GetTable(string FilePath)
         {
@@ -21,6 +21,10 @@ namespace xExcel
             var dt = new DataTable();
 
             var lines = File.ReadAllLines(FilePath);
+            if (lines.Length == 0)
+            {
+                return dt;
+            }
             foreach (string v in CSVTabSplit(lines[0]))
             {
                 dt.Columns.Add(v);
@@ -39,7 +43,8 @@ namespace xExcel
 
         /// <summary>
         /// Splits one line on tabs. A tab inside an open quote does not end the field, because only
-        /// an even quote count closes it.
+        /// an even quote count closes it. Quotes are counted only in a field that starts with one;
+        /// elsewhere, as in 12", they are plain characters.
         /// </summary>
         private static string[] CSVTabSplit(string S)
         {
@@ -53,7 +58,10 @@ namespace xExcel
                 switch (c)
                 {
                     case '"':
-                        ++iq;
+                        if (S[il] == '"')
+                        {
+                            ++iq;
+                        }
                         break;
                     case '\t':
                         if ((iq % 2) == 0)

@@ -78,6 +78,7 @@ namespace xExcel
                     dr = r.Row;
                 }
             }
+            frm.Dispose();
             return frm.DialogResult;
         }
 
@@ -98,6 +99,7 @@ namespace xExcel
             frm.TS_ShowDialogDTCount.Text = string.Format("{0}", dt.Rows.Count);
             frm.SC.Panel1.Hide();
             frm.ShowDialog();
+            frm.Dispose();
             return frm.DialogResult;
         }
 
@@ -145,6 +147,7 @@ namespace xExcel
             {
                 out_dt = frm.CurrentTable;
             }
+            frm.Dispose();
             return frm.DialogResult;
         }
 
@@ -234,8 +237,14 @@ namespace xExcel
 
                 var excel = new Excel(path);
                 excel.Open();
-                excel.DataTableExport(tableName, "", false, dt);
-                excel.Close();
+                try
+                {
+                    excel.DataTableExport(tableName, "", false, dt);
+                }
+                finally
+                {
+                    excel.Close();
+                }
                 if (MessageBox.Show("表格导出完成,是否打开查看", "导出", MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
                 {
                     return;

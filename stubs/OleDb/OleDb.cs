@@ -68,7 +68,7 @@ namespace System.Data.OleDb
     /// </summary>
     public class OleDbConnection : IDisposable
     {
-        private readonly string path;
+        private string path;
         internal readonly bool Hdr;
         internal ExcelBook Book;
 
@@ -85,6 +85,10 @@ namespace System.Data.OleDb
 
         public void Open()
         {
+            if (path == null)
+            {
+                throw new InvalidOperationException("The ConnectionString property has not been initialized.");
+            }
             if (Book == null)
             {
                 Book = ExcelBook.Acquire(path);
@@ -101,9 +105,14 @@ namespace System.Data.OleDb
             }
         }
 
+        /// <summary>
+        /// As with the real OleDbConnection, a disposed connection has lost its connection string,
+        /// so Open fails.
+        /// </summary>
         public void Dispose()
         {
             Close();
+            path = null;
         }
 
         public DataTable GetOleDbSchemaTable(Guid schema, object[] restrictions)
