@@ -436,10 +436,10 @@ namespace SSDTS
 
         private void msTest_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog simpleCommand = new FolderBrowserDialog();
-            if (simpleCommand.ShowDialog() == DialogResult.OK)
+            FolderBrowserDialog dialog = new FolderBrowserDialog();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                string selectedPath = simpleCommand.SelectedPath;
+                string selectedPath = dialog.SelectedPath;
                 foreach (Package35FileInfo info in DTSReader.Data.Package35FileList)
                 {
                     string path = selectedPath + @"\" + info.Name;
@@ -451,8 +451,8 @@ namespace SSDTS
                     // Text starts four bytes past Address, and half of Length is passed as the
                     // count. For example, Length 24 passes 12. Name can contain backslashes, so
                     // each script lands in a subfolder of the chosen folder.
-                    string str3 = DTSReader.GetString(info.Address + 4, info.Length / 2);
-                    File.WriteAllText(path, str3);
+                    string script = DTSReader.GetString(info.Address + 4, info.Length / 2);
+                    File.WriteAllText(path, script);
                 }
                 MessageBox.Show("OK");
             }
@@ -466,36 +466,36 @@ namespace SSDTS
             }
             else
             {
-                DataTable table = new DataTable();
-                table.Columns.Add("ID", typeof(string));
-                table.Columns.Add("Offset", typeof(int));
-                table.Columns.Add("Address", typeof(int));
-                table.Columns.Add("Name", typeof(string));
-                table.Columns.Add("Count", typeof(int));
-                foreach (PackageInfo info in DTSReader.Data.PackageList)
+                DataTable fileTable = new DataTable();
+                fileTable.Columns.Add("ID", typeof(string));
+                fileTable.Columns.Add("Offset", typeof(int));
+                fileTable.Columns.Add("Address", typeof(int));
+                fileTable.Columns.Add("Name", typeof(string));
+                fileTable.Columns.Add("Count", typeof(int));
+                foreach (PackageInfo package in DTSReader.Data.PackageList)
                 {
-                    if (info.FileList != null)
+                    if (package.FileList != null)
                     {
-                        foreach (FileInfo info2 in info.FileList)
+                        foreach (FileInfo file in package.FileList)
                         {
                             // The ID is fixed-width, for example "P0012.0034".
                             // dgvFileList_CurrentCellChanged reads it back by character position,
                             // so indexes above 9999 would no longer parse.
-                            table.Rows.Add(new object[] { string.Format("P{0:0000}.{1:0000}", info.Index, info2.ID), info2.Offset, info2.Address, info2.Name, info2.Count });
+                            fileTable.Rows.Add(new object[] { string.Format("P{0:0000}.{1:0000}", package.Index, file.ID), file.Offset, file.Address, file.Name, file.Count });
                         }
                     }
                 }
-                this.dgvFileList.DataSource = table;
-                DataTable table2 = new DataTable();
-                table2.Columns.Add("Index", typeof(int));
-                table2.Columns.Add("Name", typeof(string));
-                table2.Columns.Add("Address", typeof(int));
-                table2.Columns.Add("Length", typeof(int));
-                foreach (Package35FileInfo info3 in DTSReader.Data.Package35FileList)
+                this.dgvFileList.DataSource = fileTable;
+                DataTable scriptTable = new DataTable();
+                scriptTable.Columns.Add("Index", typeof(int));
+                scriptTable.Columns.Add("Name", typeof(string));
+                scriptTable.Columns.Add("Address", typeof(int));
+                scriptTable.Columns.Add("Length", typeof(int));
+                foreach (Package35FileInfo script in DTSReader.Data.Package35FileList)
                 {
-                    table2.Rows.Add(new object[] { info3.Index, info3.Name, info3.Address, info3.Length });
+                    scriptTable.Rows.Add(new object[] { script.Index, script.Name, script.Address, script.Length });
                 }
-                this.dgvScriptList.DataSource = table2;
+                this.dgvScriptList.DataSource = scriptTable;
             }
         }
 
@@ -513,43 +513,43 @@ namespace SSDTS
                 this.dtContentTextList.Columns.Add("Length", typeof(int));
                 this.dtContentTextList.Columns.Add("Text", typeof(string));
                 this.DicShortText = new Dictionary<string, int>();
-                int num = 0;
-                foreach (FileDataAddress info in DTSReader.Data.ContentTextList)
+                int index = 0;
+                foreach (FileDataAddress item in DTSReader.Data.ContentTextList)
                 {
-                    string str = DTSReader.GetString(info.Address + 4, info.Length / 2);
+                    string text = DTSReader.GetString(item.Address + 4, item.Length / 2);
                     // A row is kept only if its character count differs from its byte count in the
                     // system default code page. That means at least one character takes more than
                     // one byte. Exact matches in the filter list and blank strings are skipped.
-                    if (((str.Length != Encoding.Default.GetByteCount(str)) && !this.HsShortTextFilter.Contains(str)) && !string.IsNullOrWhiteSpace(str))
+                    if (((text.Length != Encoding.Default.GetByteCount(text)) && !this.HsShortTextFilter.Contains(text)) && !string.IsNullOrWhiteSpace(text))
                     {
                         // Index counts kept rows only, so it does not match the position in
                         // ContentTextList.
-                        this.dtContentTextList.Rows.Add(new object[] { num++, info.Address, info.Length, str });
+                        this.dtContentTextList.Rows.Add(new object[] { index++, item.Address, item.Length, text });
                         // This limit is on the stored byte Length. With the halving above, it is
                         // about six characters at most.
-                        if (info.Length <= 12)
+                        if (item.Length <= 12)
                         {
-                            if (this.DicShortText.ContainsKey(str))
+                            if (this.DicShortText.ContainsKey(text))
                             {
-                                this.DicShortText[str]++;
+                                this.DicShortText[text]++;
                             }
                             else
                             {
-                                this.DicShortText[str] = 1;
+                                this.DicShortText[text] = 1;
                             }
                         }
                     }
                 }
                 this.dgvContentTextList.DataSource = this.dtContentTextList;
-                DataTable table = new DataTable();
-                table.Columns.Add("Text", typeof(string));
-                table.Columns.Add("Length", typeof(int));
-                table.Columns.Add("Count", typeof(int));
+                DataTable shortTextTable = new DataTable();
+                shortTextTable.Columns.Add("Text", typeof(string));
+                shortTextTable.Columns.Add("Length", typeof(int));
+                shortTextTable.Columns.Add("Count", typeof(int));
                 foreach (KeyValuePair<string, int> pair in this.DicShortText)
                 {
-                    table.Rows.Add(new object[] { pair.Key, pair.Key.Length, pair.Value });
+                    shortTextTable.Rows.Add(new object[] { pair.Key, pair.Key.Length, pair.Value });
                 }
-                this.dgvContentTextFilter.DataSource = table;
+                this.dgvContentTextFilter.DataSource = shortTextTable;
             }
         }
 
@@ -559,13 +559,13 @@ namespace SSDTS
             {
                 int rowIndex = this.dgvScriptList.CurrentCell.RowIndex;
                 int index = 0;
-                int result = 0;
+                int address = 0;
                 int length = 0;
-                if ((int.TryParse(string.Format("{0}", this.dgvScriptList["Address", rowIndex].Value), out result) && int.TryParse(string.Format("{0}", this.dgvScriptList["Length", rowIndex].Value), out length)) && int.TryParse(string.Format("{0}", this.dgvScriptList["Index", rowIndex].Value), out index))
+                if ((int.TryParse(string.Format("{0}", this.dgvScriptList["Address", rowIndex].Value), out address) && int.TryParse(string.Format("{0}", this.dgvScriptList["Length", rowIndex].Value), out length)) && int.TryParse(string.Format("{0}", this.dgvScriptList["Index", rowIndex].Value), out index))
                 {
                     // This uses the same four-byte skip and halved Length as the other text reads.
-                    string str2 = DTSReader.GetString(result + 4, length / 2);
-                    this.txtSctipt.Text = str2;
+                    string script = DTSReader.GetString(address + 4, length / 2);
+                    this.txtSctipt.Text = script;
                     // The second part of this ID is used by txtSctipt_MouseUp as a position in
                     // Package35FileList. That only works while the Index column equals the list
                     // position.
@@ -579,21 +579,21 @@ namespace SSDTS
             if (this.dgvFileList.CurrentCell != null)
             {
                 int rowIndex = this.dgvFileList.CurrentCell.RowIndex;
-                string str = string.Format("{0}", this.dgvFileList["ID", rowIndex].Value);
-                int result = 0;
-                int num3 = 0;
+                string id = string.Format("{0}", this.dgvFileList["ID", rowIndex].Value);
+                int package = 0;
+                int fileID = 0;
                 // Takes characters 1–4 and 6–9 of an ID such as "P0012.0034", giving package 12
                 // and file 34.
-                if (int.TryParse(str.Substring(1, 4), out result) && int.TryParse(str.Substring(6, 4), out num3))
+                if (int.TryParse(id.Substring(1, 4), out package) && int.TryParse(id.Substring(6, 4), out fileID))
                 {
                     FileInfo info = new FileInfo();
                     // The package number is used as a position in PackageList, so each package's
                     // Index must match its position.
-                    foreach (FileInfo info2 in DTSReader.Data.PackageList[result].FileList)
+                    foreach (FileInfo file in DTSReader.Data.PackageList[package].FileList)
                     {
-                        if (info2.ID == num3)
+                        if (file.ID == fileID)
                         {
-                            info = info2;
+                            info = file;
                             break;
                         }
                     }
@@ -616,11 +616,11 @@ namespace SSDTS
                         {
                             // Packages 0x1f and 0x20 are treated as audio and are not decoded as
                             // images.
-                            if ((result != 0x1f) && (result != 0x20))
+                            if ((package != 0x1f) && (package != 0x20))
                             {
-                                int num4 = 0;
+                                int item = 0;
                                 int top = 0;
-                                string str2 = "";
+                                string imageInfo = "";
                                 foreach (FileDataAddress current in info.DataAddressList)
                                 {
                                     byte[] bytes = DTSReader.GetByte(current.Address, current.Length);
@@ -628,18 +628,18 @@ namespace SSDTS
                                     // is shown.
                                     MemoryStream stream = new MemoryStream(bytes);
                                     {
-                                        // The ID is built before num4 is incremented, so it holds
+                                        // The ID is built before item is incremented, so it holds
                                         // the zero-based item position that Pic_MouseUp uses to
                                         // index DataAddressList. The label and the info text show
                                         // the one-based number.
-                                        string byteDataID = DTSWriter.GetByteDataID(result, info.ID, num4);
+                                        string byteDataID = DTSWriter.GetByteDataID(package, info.ID, item);
                                         Image image = Image.FromStream(stream);
                                         string imageRawFormat = Main.GetImageRawFormat(image);
                                         Label label = new Label {
                                             Left = 10,
                                             Top = top,
                                             AutoSize = true,
-                                            Text = string.Format("Item={0}", ++num4)
+                                            Text = string.Format("Item={0}", ++item)
                                         };
                                         // The label height is approximated as font size plus 5
                                         // pixels, so each picture is placed just below its label.
@@ -655,36 +655,36 @@ namespace SSDTS
                                         };
                                         box.MouseUp += new MouseEventHandler(this.Pic_MouseUp);
                                         top += image.Height;
-                                        str2 = str2 + string.Format("Type={0}, Address={1:X8}, Length={2:X8}, Size={4}x{5} Item={3}", new object[] { imageRawFormat, current.Address, current.Length, num4, image.Width, image.Height }) + Environment.NewLine;
+                                        imageInfo = imageInfo + string.Format("Type={0}, Address={1:X8}, Length={2:X8}, Size={4}x{5} Item={3}", new object[] { imageRawFormat, current.Address, current.Length, item, image.Width, image.Height }) + Environment.NewLine;
                                         this.pnlFile.Controls.Add(label);
                                         this.pnlFile.Controls.Add(box);
                                     }
                                 }
-                                this.txtImageInfo.Text = str2;
+                                this.txtImageInfo.Text = imageInfo;
                             }
                             else if (MessageBox.Show("这是一个音频数据，是否需要另存为文件", "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
                             {
                                 // Only the first data entry of an audio file is offered for
                                 // saving, and it is always given an .ogg extension.
-                                using (List<FileDataAddress>.Enumerator enumerator5 = info.DataAddressList.GetEnumerator())
+                                using (List<FileDataAddress>.Enumerator enumerator = info.DataAddressList.GetEnumerator())
                                 {
-                                    if (enumerator5.MoveNext())
+                                    if (enumerator.MoveNext())
                                     {
-                                        FileDataAddress current = enumerator5.Current;
-                                        byte[] buffer4 = DTSReader.GetByte(current.Address, current.Length);
-                                        SaveFileDialog dialog3 = new SaveFileDialog {
+                                        FileDataAddress current = enumerator.Current;
+                                        byte[] buffer = DTSReader.GetByte(current.Address, current.Length);
+                                        SaveFileDialog dialog = new SaveFileDialog {
                                             Title = "导出当前音频到文件"
                                         };
-                                        string s = "ogg";
-                                        dialog3.Filter = string.Format("{0}文件*.{0}|*.{0}|所有文件(*.*)|*.*", s);
-                                        dialog3.FileName = info.Name + "." + s;
-                                        if (dialog3.ShowDialog() == DialogResult.OK)
+                                        string extension = "ogg";
+                                        dialog.Filter = string.Format("{0}文件*.{0}|*.{0}|所有文件(*.*)|*.*", extension);
+                                        dialog.FileName = info.Name + "." + extension;
+                                        if (dialog.ShowDialog() == DialogResult.OK)
                                         {
-                                            string fileName = dialog3.FileName;
-                                            using (FileStream stream2 = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+                                            string fileName = dialog.FileName;
+                                            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                                             {
-                                                stream2.Write(buffer4, 0, buffer4.Length);
-                                                stream2.Close();
+                                                stream.Write(buffer, 0, buffer.Length);
+                                                stream.Close();
                                             }
                                         }
                                     }
@@ -696,13 +696,13 @@ namespace SSDTS
                     {
                         // Any failure while decoding or laying out shows a single "Load image
                         // fail" label. Items already added before the failure stay in the panel.
-                        Label label3 = new Label {
+                        Label label = new Label {
                             Left = 10,
                             Top = 0,
                             AutoSize = true,
                             Text = "Load image fail"
                         };
-                        this.pnlFile.Controls.Add(label3);
+                        this.pnlFile.Controls.Add(label);
                     }
                 }
             }
@@ -713,29 +713,29 @@ namespace SSDTS
             PictureBox box = sender as PictureBox;
             if ((box != null) && (box.Tag != null))
             {
-                string str = box.Tag.ToString();
+                string id = box.Tag.ToString();
                 if (e.Button == MouseButtons.Left)
                 {
-                    int num;
-                    int num2;
+                    int package;
+                    int item;
                     int fileID;
                     // Splits the ID that dgvFileList_CurrentCellChanged put in Tag into package,
                     // file ID and zero-based item position.
-                    DTSWriter.SetByteDataID(str, out num, out fileID, out num2);
-                    FileInfo info = DTSReader.Data.PackageList[num].FileList.FirstOrDefault<FileInfo>(file => file.ID == fileID);
-                    int address = info.DataAddressList[num2].Address;
-                    int length = info.DataAddressList[num2].Length;
+                    DTSWriter.SetByteDataID(id, out package, out fileID, out item);
+                    FileInfo info = DTSReader.Data.PackageList[package].FileList.FirstOrDefault(file => file.ID == fileID);
+                    int address = info.DataAddressList[item].Address;
+                    int length = info.DataAddressList[item].Length;
                     // The stored bytes are written unchanged, without re-encoding. The extension
                     // comes from the format detected in the displayed image.
                     byte[] buffer = DTSReader.GetByte(address, length);
                     string imageRawFormat = Main.GetImageRawFormat(box.Image);
-                    string str3 = string.Format("{0}_{1}", info.Name, num2);
+                    string name = string.Format("{0}_{1}", info.Name, item);
                     SaveFileDialog dialog = new SaveFileDialog {
                         Title = "导出当前图片到文件"
                     };
                     dialog.Filter = string.Format("{0}文件*.{0}|*.{0}|所有文件(*.*)|*.*", imageRawFormat);
                     // The file name starts with the bracketed ID, for example "[ID]Name_0.png".
-                    dialog.FileName = string.Format("[{0}]{1}.{2}", str, str3, imageRawFormat);
+                    dialog.FileName = string.Format("[{0}]{1}.{2}", id, name, imageRawFormat);
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
                         string fileName = dialog.FileName;
@@ -748,21 +748,21 @@ namespace SSDTS
                 }
                 else if (e.Button == MouseButtons.Right)
                 {
-                    OpenFileDialog dialog2 = new OpenFileDialog {
+                    OpenFileDialog dialog = new OpenFileDialog {
                         Title = "导入文件替换当前图片"
                     };
-                    dialog2.Filter = string.Format("所有文件(*.*)|*.*", new object[0]);
-                    if (dialog2.ShowDialog() == DialogResult.OK)
+                    dialog.Filter = "所有文件(*.*)|*.*";
+                    if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        string str5 = dialog2.FileName;
-                        using (FileStream stream2 = new FileStream(str5, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        string fileName = dialog.FileName;
+                        using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
-                            byte[] buffer2 = new byte[stream2.Length];
-                            stream2.Read(buffer2, 0, buffer2.Length);
-                            stream2.Close();
+                            byte[] buffer = new byte[stream.Length];
+                            stream.Read(buffer, 0, buffer.Length);
+                            stream.Close();
                             // Replacements are keyed by the same ID string that export uses. A
                             // second import for the same picture overwrites the first.
-                            DTSWriter.DicReplaceData[str] = buffer2;
+                            DTSWriter.DicReplaceData[id] = buffer;
                         }
                     }
                 }
@@ -774,30 +774,29 @@ namespace SSDTS
             TextBox box = sender as TextBox;
             if ((box != null) && (box.Tag != null))
             {
-                string s = box.Tag.ToString();
+                string id = box.Tag.ToString();
                 if (e.Button == MouseButtons.Left)
                 {
-                    int num;
-                    int num2;
-                    int num3;
-                    DTSWriter.SetByteDataID(s, out num, out num2, out num3);
+                    int package;
+                    int index;
+                    int item;
+                    DTSWriter.SetByteDataID(id, out package, out index, out item);
                     // Only the middle part of the ID is used. It is a position in
                     // Package35FileList, taken from the Index column.
-                    Package35FileInfo info = DTSReader.Data.Package35FileList[num2];
+                    Package35FileInfo info = DTSReader.Data.Package35FileList[index];
                     int address = info.Address;
                     int length = info.Length;
-                    string name = "js";
-                    string str4 = info.Name;
+                    string extension = "js";
                     // This skips the same four-byte prefix as the display. Here the full Length is
                     // read as bytes, not halved.
                     byte[] buffer = DTSReader.GetByte(address + 4, length);
                     SaveFileDialog dialog = new SaveFileDialog {
                         Title = "导出当前脚本到文件"
                     };
-                    dialog.Filter = string.Format("{0}文件*.{0}|*.{0}|所有文件(*.*)|*.*", name);
+                    dialog.Filter = string.Format("{0}文件*.{0}|*.{0}|所有文件(*.*)|*.*", extension);
                     // Backslashes in Name are replaced because a file name cannot contain path
                     // separators.
-                    dialog.FileName = string.Format("[{0}]{1}", s, str4).Replace('\\', '.');
+                    dialog.FileName = string.Format("[{0}]{1}", id, info.Name).Replace('\\', '.');
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
                         string fileName = dialog.FileName;
@@ -815,21 +814,21 @@ namespace SSDTS
                 }
                 else if (e.Button == MouseButtons.Right)
                 {
-                    OpenFileDialog dialog2 = new OpenFileDialog {
+                    OpenFileDialog dialog = new OpenFileDialog {
                         Title = "导入文件替换当前脚本"
                     };
-                    dialog2.Filter = string.Format("所有文件(*.*)|*.*", new object[0]);
-                    if (dialog2.ShowDialog() == DialogResult.OK)
+                    dialog.Filter = "所有文件(*.*)|*.*";
+                    if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        string fileName = dialog2.FileName;
+                        string fileName = dialog.FileName;
                         // File.ReadAllText detects the byte order mark written on export, so an
                         // exported script can be imported again as it is.
-                        string str6 = File.ReadAllText(fileName);
-                        byte[] buffer3 = DTSWriter.s2b(str6);
+                        string script = File.ReadAllText(fileName);
+                        byte[] bytes = DTSWriter.s2b(script);
                         // The buffer is two bytes longer than the encoded text, so the stored data
                         // always ends in two zero bytes.
-                        DTSWriter.DicReplaceData[s] = new byte[buffer3.Length + 2];
-                        Array.Copy(buffer3, 0, DTSWriter.DicReplaceData[s], 0, buffer3.Length);
+                        DTSWriter.DicReplaceData[id] = new byte[bytes.Length + 2];
+                        Array.Copy(bytes, 0, DTSWriter.DicReplaceData[id], 0, bytes.Length);
                     }
                 }
             }
@@ -898,11 +897,11 @@ namespace SSDTS
             this.HsShortTextFilter = new HashSet<string>();
             if (File.Exists(path))
             {
-                foreach (string str3 in File.ReadAllLines(path))
+                foreach (string line in File.ReadAllLines(path))
                 {
-                    if ((str3.Length > 0) && !this.HsShortTextFilter.Contains(str3))
+                    if ((line.Length > 0) && !this.HsShortTextFilter.Contains(line))
                     {
-                        this.HsShortTextFilter.Add(str3);
+                        this.HsShortTextFilter.Add(line);
                     }
                 }
             }
@@ -970,11 +969,11 @@ namespace SSDTS
                         int address;
                         if (int.TryParse(string.Format("{0}", row["Address"]), out address))
                         {
-                            string str = string.Format("{0}", row["Text"]);
-                            DTSWriter.ReplaceTextList.RemoveAll(text => text.Address == address);
-                            if (str != DTSReader.GetString(address + 4, BitConverter.ToInt32(Main.FileBytes, address) / 2))
+                            string text = string.Format("{0}", row["Text"]);
+                            DTSWriter.ReplaceTextList.RemoveAll(t => t.Address == address);
+                            if (text != DTSReader.GetString(address + 4, BitConverter.ToInt32(Main.FileBytes, address) / 2))
                             {
-                                DTSWriter.ReplaceTextList.Add(new ReplaceTextInfo { Address = address, Text = str });
+                                DTSWriter.ReplaceTextList.Add(new ReplaceTextInfo { Address = address, Text = text });
                             }
                         }
                     }
@@ -1047,13 +1046,13 @@ namespace SSDTS
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 string fileName = dialog.FileName;
-                bool flag = Main.LoadFile(fileName);
-                MessageBox.Show("Load File " + flag);
+                bool loaded = Main.LoadFile(fileName);
+                MessageBox.Show("Load File " + loaded);
                 // These steps run even when LoadFile returns false. UpdateContentText reads
                 // ContentTextList, so it must run after SearchContentText.
                 DTSReader.SetData();
                 DTSReader.SearchContentText();
-                MessageBox.Show("Set Data" + flag);
+                MessageBox.Show("Set Data" + loaded);
                 this.UpdateList();
                 this.UpdateContentText();
             }
@@ -1068,10 +1067,9 @@ namespace SSDTS
                 DataTable table = new DataTable();
                 table.Columns.Add("ID", typeof(string));
                 table.Columns.Add("Length", typeof(int));
-                int num = DTSWriter.ReplaceTextList.Count;
                 // The first row gives the number of text replacements, not a byte length, even
                 // though the column is named Length.
-                table.Rows.Add(new object[] { "文本", num });
+                table.Rows.Add(new object[] { "文本", DTSWriter.ReplaceTextList.Count });
                 foreach (KeyValuePair<string, byte[]> pair in DTSWriter.DicReplaceData)
                 {
                     table.Rows.Add(new object[] { pair.Key, pair.Value.Length });
