@@ -63,7 +63,7 @@ namespace SSDTS
                     return false;
                 }
                 //计算散列
-                ret = ApiInvoker.CryptHashData(hMyHash, MyKey, (uint)MyKey.Length, (uint)0);
+                ret = ApiInvoker.CryptHashData(hMyHash, MyKey, (uint)MyKey.Length, 0);
                 if (ret == false)
                 {
                     MessageBox.Show("DecryptDts CryptHashData False");
@@ -106,7 +106,7 @@ namespace SSDTS
                     MessageBox.Show("DecryptDts CryptDestroyKey False");
                     return false;
                 }
-                ret = ApiInvoker.CryptReleaseContext((IntPtr)hMyProv, 0);
+                ret = ApiInvoker.CryptReleaseContext(hMyProv, 0);
                 hMyProv = IntPtr.Zero;
                 if (ret == false)
                 {
@@ -155,7 +155,7 @@ namespace SSDTS
 
                 //创建散列对象
 
-                ret = ApiInvoker.CryptCreateHash(hMyProv, ApiInvoker.ALG_ID.CALG_MD5, new IntPtr(0), (byte)0, out hMyHash);
+                ret = ApiInvoker.CryptCreateHash(hMyProv, ApiInvoker.ALG_ID.CALG_MD5, new IntPtr(0), 0, out hMyHash);
 
                 if (ret == false)
                 {
@@ -163,7 +163,7 @@ namespace SSDTS
                     return false;
                 }
                 //计算散列
-                ret = ApiInvoker.CryptHashData(hMyHash, MyKey, (UInt32)MyKey.Length, (uint)0);
+                ret = ApiInvoker.CryptHashData(hMyHash, MyKey, (UInt32)MyKey.Length, 0);
                 if (ret == false)
                 {
                     MessageBox.Show("EncryptDts CryptHashData False");
@@ -207,7 +207,7 @@ namespace SSDTS
                     MessageBox.Show("EncryptDts CryptDestroyKey False");
                     return false;
                 }
-                ret = ApiInvoker.CryptReleaseContext((IntPtr)hMyProv, 0);
+                ret = ApiInvoker.CryptReleaseContext(hMyProv, 0);
                 hMyProv = IntPtr.Zero;
                 if (ret == false)
                 {
