@@ -627,38 +627,36 @@ namespace SSDTS
                                     // The stream is not disposed: the image reads from it for as long as it
                                     // is shown.
                                     MemoryStream stream = new MemoryStream(bytes);
-                                    {
-                                        // The ID is built before item is incremented, so it holds
-                                        // the zero-based item position that Pic_MouseUp uses to
-                                        // index DataAddressList. The label and the info text show
-                                        // the one-based number.
-                                        string byteDataID = DTSWriter.GetByteDataID(package, info.ID, item);
-                                        Image image = Image.FromStream(stream);
-                                        string imageRawFormat = Main.GetImageRawFormat(image);
-                                        Label label = new Label {
-                                            Left = 10,
-                                            Top = top,
-                                            AutoSize = true,
-                                            Text = string.Format("Item={0}", ++item)
-                                        };
-                                        // The label height is approximated as font size plus 5
-                                        // pixels, so each picture is placed just below its label.
-                                        top += ((int) label.Font.Size) + 5;
-                                        PictureBox box = new PictureBox {
-                                            Left = 0,
-                                            Top = top,
-                                            Width = image.Width,
-                                            Height = image.Height,
-                                            BorderStyle = BorderStyle.FixedSingle,
-                                            Image = image,
-                                            Tag = byteDataID
-                                        };
-                                        box.MouseUp += new MouseEventHandler(this.Pic_MouseUp);
-                                        top += image.Height;
-                                        imageInfo = imageInfo + string.Format("Type={0}, Address={1:X8}, Length={2:X8}, Size={4}x{5} Item={3}", new object[] { imageRawFormat, current.Address, current.Length, item, image.Width, image.Height }) + Environment.NewLine;
-                                        this.pnlFile.Controls.Add(label);
-                                        this.pnlFile.Controls.Add(box);
-                                    }
+                                    // The ID is built before item is incremented, so it holds
+                                    // the zero-based item position that Pic_MouseUp uses to
+                                    // index DataAddressList. The label and the info text show
+                                    // the one-based number.
+                                    string byteDataID = DTSWriter.GetByteDataID(package, info.ID, item);
+                                    Image image = Image.FromStream(stream);
+                                    string imageRawFormat = Main.GetImageRawFormat(image);
+                                    Label label = new Label {
+                                        Left = 10,
+                                        Top = top,
+                                        AutoSize = true,
+                                        Text = string.Format("Item={0}", ++item)
+                                    };
+                                    // The label height is approximated as font size plus 5
+                                    // pixels, so each picture is placed just below its label.
+                                    top += ((int) label.Font.Size) + 5;
+                                    PictureBox box = new PictureBox {
+                                        Left = 0,
+                                        Top = top,
+                                        Width = image.Width,
+                                        Height = image.Height,
+                                        BorderStyle = BorderStyle.FixedSingle,
+                                        Image = image,
+                                        Tag = byteDataID
+                                    };
+                                    box.MouseUp += new MouseEventHandler(this.Pic_MouseUp);
+                                    top += image.Height;
+                                    imageInfo = imageInfo + string.Format("Type={0}, Address={1:X8}, Length={2:X8}, Size={4}x{5} Item={3}", new object[] { imageRawFormat, current.Address, current.Length, item, image.Width, image.Height }) + Environment.NewLine;
+                                    this.pnlFile.Controls.Add(label);
+                                    this.pnlFile.Controls.Add(box);
                                 }
                                 this.txtImageInfo.Text = imageInfo;
                             }
